@@ -217,7 +217,7 @@ namespace ReliefMapGenerator
 					{
 						File.Delete(file);
 					}
-					catch (IOException)
+					catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
 					{
 						Log.Log__Warning("Could not remove {0}. The file may be locked by another process or you may not have permissions to delete it.", file);
 						Console.WriteLine("Could not remove {0}. The file may be locked by another process or you may not have permissions to delete it.", file);

@@ -1,4 +1,4 @@
-// Stand-in for RSG.Base's Getopt, which no registry serves; Mono.Options parses.
+// Stand-in for RSG.Base's Getopt, which no registry serves.
 using System;
 using System.Collections.Generic;
 using Mono.Options;

@@ -1,4 +1,4 @@
-// Stand-in for RSG.Base's Log, which no registry serves: warnings go to standard error.
+// Stand-in for RSG.Base's Log, which no registry serves.
 using System;
 
 namespace RSG.Base.Logging

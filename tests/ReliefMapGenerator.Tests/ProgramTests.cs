@@ -17,6 +17,7 @@ namespace ReliefMapGenerator.Tests
 
 		public void Dispose()
 		{
+			Process.Start("chattr", "-R -i " + m_dir).WaitForExit();
 			Directory.Delete(m_dir, true);
 		}
 
@@ -67,8 +68,9 @@ namespace ReliefMapGenerator.Tests
 		public void Clean_EmptiesOutdir_AndNeedsOutdir()
 		{
 			Write("out/a.csv", "");
+			Process.Start("chattr", "+i " + Write("out/b.csv", "")).WaitForExit();
 			Run(0, "--clean", "--outdir", "out");
-			Assert.Empty(Directory.GetFiles(m_dir + "/out"));
+			Assert.Single(Directory.GetFiles(m_dir + "/out"));
 			Run(1, "--clean");
 		}
 
@@ -105,8 +107,7 @@ namespace ReliefMapGenerator.Tests
 		[Fact]
 		public void MakeImage_KeepsProportionsAndIsLighterWhereHigher()
 		{
-			MakeZip("s.zip", HIGH, RAMP);
-			Run(0, "--section", "s.zip", "--outdir", "out", "--step", "1");
+			Write("out/s.csv", "0,0,3\n2,0,2\n0,2,0\n");
 			Run(0, "--makeimage", "map.png", "--outdir", "out", "--width", "30", "--step", "1");
 			SKBitmap image = SKBitmap.Decode(m_dir + "/map.png");
 			Assert.Equal((30, 30), (image.Width, image.Height));
