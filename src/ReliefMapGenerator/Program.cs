@@ -130,10 +130,10 @@ namespace ReliefMapGenerator
 
 		private static void ShowMetrics(string gameLevel)
 		{
-			BoundsReporter collisionData = new BoundsReporter(gameLevel);
-			collisionData.ZipFile += new BoundsEventHandler(Reporter_ZipFile);
-			collisionData.Parse();
-			collisionData.ZipFile -= new BoundsEventHandler(Reporter_ZipFile);
+			BoundsReporter reporter = new BoundsReporter(gameLevel);
+			reporter.ZipFile += new BoundsEventHandler(Reporter_ZipFile);
+			reporter.Parse();
+			reporter.ZipFile -= new BoundsEventHandler(Reporter_ZipFile);
 		}
 
 		private static void Reporter_ZipFile(object sender, BoundsEventArgs e)
